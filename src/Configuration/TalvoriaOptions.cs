@@ -1,0 +1,40 @@
+/*
+ * Holds the hosting entries bound from the "Talvoria" configuration section and offers a
+ * case-insensitive lookup by hosting ID.
+ */
+namespace Talvoria.Optimizely.CMS.Configuration;
+
+public class HostingEntry
+  {
+    public string Name { get; set; }
+    public int ContentContainerId { get; set; }
+    public int ContentTypeId { get; set; }
+    public PublishingType PublishingType { get; set; }
+    public string SignatureToken { get; set; }
+    public string HostingId { get; set; }
+    public Boolean SaveAsDraft { get; set; } = true;
+  }
+
+  public class TalvoriaOptions
+  {
+    /// <summary>
+    /// Stays null when the section has no Hosting list, which is why callers test it with ?.
+    /// </summary>
+    public List<HostingEntry> Hosting { get; set; } = null;
+  }
+
+
+public static class TalvoriaOptionsExtensions
+{
+  public static HostingEntry FindHosting(this TalvoriaOptions options, string hostingId)
+  {
+    // Hosting must not be null here; the first entry in list order whose ID matches, ignoring
+    // case, is returned.
+    foreach (var i in options.Hosting)
+    {
+      if (string.Compare(i.HostingId, hostingId, StringComparison.InvariantCultureIgnoreCase) == 0) return i;
+    }
+
+    return null;
+  }
+}

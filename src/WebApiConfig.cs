@@ -1,0 +1,39 @@
+/*
+ * Registers three Web API routes into the TalvoriaContentPublisher controller and sets the TLS
+ * protocols for outgoing connections.
+ */
+using System.Net;
+using System.Net.Http;
+using System.Web.Http;
+using System.Web.Http.Routing;
+
+namespace Talvoria.Optimizely.CMS
+{
+    public static class WebApiConfig
+    {
+        public static void Register(HttpConfiguration config)
+        {
+            // The ping route has no method constraint, so any HTTP verb on this path reaches the
+            // Ping action.
+            config.Routes.MapHttpRoute("TalvoriaContentPublisherPing", "api/TalvoriaContentPublisher/ping", new { controller = "TalvoriaContentPublisher", action = "ping" });
+            
+            // The GET and POST routes share one URL, and the HttpMethodConstraint picks the action
+            // by verb.
+            config.Routes.MapHttpRoute("TalvoriaContentPublisherGet", "api/TalvoriaContentPublisher", new
+            {
+                controller = "TalvoriaContentPublisher",
+                action = "get"
+            }, new { httpMethod = new HttpMethodConstraint(HttpMethod.Get) });
+
+            config.Routes.MapHttpRoute("TalvoriaContentPublisherPost", "api/TalvoriaContentPublisher", new
+            {
+                controller = "TalvoriaContentPublisher",
+                action = "post"
+            }, new { httpMethod = new HttpMethodConstraint(HttpMethod.Post) });
+            
+            // ServicePointManager is static, so this applies to every outgoing connection in the
+            // app domain.
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13;
+        }
+    }
+}
