@@ -3,33 +3,33 @@
  * protocols for outgoing connections.
  */
 using System.Net;
-using System.Net.Http;
-using System.Web.Http;
-using System.Web.Http.Routing;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.Routing.Constraints;
 
 namespace Talvoria.Optimizely.CMS
 {
     public static class WebApiConfig
     {
-        public static void Register(HttpConfiguration config)
+        public static void Register(IEndpointRouteBuilder config)
         {
             // The ping route has no method constraint, so any HTTP verb on this path reaches the
             // Ping action.
-            config.Routes.MapHttpRoute("TalvoriaContentPublisherPing", "api/TalvoriaContentPublisher/ping", new { controller = "TalvoriaContentPublisher", action = "ping" });
+            config.MapControllerRoute("TalvoriaContentPublisherPing", "api/TalvoriaContentPublisher/ping", new { controller = "TalvoriaContentPublisher", action = "ping" });
             
             // The GET and POST routes share one URL, and the HttpMethodConstraint picks the action
             // by verb.
-            config.Routes.MapHttpRoute("TalvoriaContentPublisherGet", "api/TalvoriaContentPublisher", new
+            config.MapControllerRoute("TalvoriaContentPublisherGet", "api/TalvoriaContentPublisher", new
             {
                 controller = "TalvoriaContentPublisher",
                 action = "get"
-            }, new { httpMethod = new HttpMethodConstraint(HttpMethod.Get) });
+            }, new { httpMethod = new HttpMethodRouteConstraint("GET") });
 
-            config.Routes.MapHttpRoute("TalvoriaContentPublisherPost", "api/TalvoriaContentPublisher", new
+            config.MapControllerRoute("TalvoriaContentPublisherPost", "api/TalvoriaContentPublisher", new
             {
                 controller = "TalvoriaContentPublisher",
                 action = "post"
-            }, new { httpMethod = new HttpMethodConstraint(HttpMethod.Post) });
+            }, new { httpMethod = new HttpMethodRouteConstraint("POST") });
             
             // ServicePointManager is static, so this applies to every outgoing connection in the
             // app domain.

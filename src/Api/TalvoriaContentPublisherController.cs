@@ -11,7 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using System.Web.Http;
+using Microsoft.AspNetCore.Mvc;
 using EPiServer.Logging;
 using EPiServer.ServiceLocation;
 using Talvoria.Optimizely.CMS.Configuration;
@@ -36,7 +36,7 @@ namespace Talvoria.Optimizely.CMS.Api
         }
         
         [HttpGet]
-        public IHttpActionResult Ping()
+        public IActionResult Ping()
         {
             
             // First throws when no hosting entry is configured.
@@ -45,17 +45,17 @@ namespace Talvoria.Optimizely.CMS.Api
         }
         
         [HttpGet]
-        public IHttpActionResult Get()
+        public IActionResult Get()
         {
             return Ok(new { message = "GET OK" });
         }
 
         [HttpPost]
-        public async Task<IHttpActionResult> Post()
+        public async Task<IActionResult> Post()
         {
             // The body is read once as text so that the same exact string is both deserialized and
             // passed to the signature check.
-            using (var reader = new StreamReader(Request.Content.ReadAsStreamAsync().Result, Encoding.UTF8))
+            using (var reader = new StreamReader(Request.Body, Encoding.UTF8))
             {
                 var body = await reader.ReadToEndAsync();
                 var data = JsonConvert.DeserializeObject<TalvoriaPublishingData>(body);
@@ -81,7 +81,7 @@ namespace Talvoria.Optimizely.CMS.Api
                 // The event comparison ignores case, so "publish" also matches.
                 if (string.Equals(data.Event, "PUBLISH", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    _logger.Debug($"TalvoriaPublisher {data.Event} - {data.Payload.ProjectTitle} | {data.Payload.ProjectId} | {data.Payload.Version}");
+                    _logger.Debug($"TalvoriaPublisher {data.Event} - {data.Payload?.ProjectTitle} | {data.Payload?.ProjectId} | {data.Payload?.Version}");
                     
                     _talvoriaPageImporter.CreateContentFromPayload(data, hostingEntry);
                     return Ok();

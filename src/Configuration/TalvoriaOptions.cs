@@ -2,6 +2,9 @@
  * Holds the hosting entries bound from the "Talvoria" configuration section and offers a
  * case-insensitive lookup by hosting ID.
  */
+using EPiServer.ServiceLocation;
+using Microsoft.Extensions.Options;
+
 namespace Talvoria.Optimizely.CMS.Configuration;
 
 public class HostingEntry
@@ -21,6 +24,11 @@ public class HostingEntry
     /// Stays null when the section has no Hosting list, which is why callers test it with ?.
     /// </summary>
     public List<HostingEntry> Hosting { get; set; } = null;
+
+    /// <summary>
+    /// The options the site bound from its "Talvoria" section, for classes made outside the container.
+    /// </summary>
+    public static TalvoriaOptions LoadFromConfig() => ServiceLocator.Current.GetInstance<IOptions<TalvoriaOptions>>().Value;
   }
 
 
