@@ -22,15 +22,14 @@ public class ConfigService : IConfigService
   public ConfigService(IOptions<TalvoriaOptions> options)
   {
     _options = options.Value;
-    var dds = DynamicDataStoreFactory.Instance;
-    _dynamicTalvoriaHostStore = dds.CreateStore(typeof(HostingModelDDS));
+    _dynamicTalvoriaHostStore = DynamicDataStoreFactory.Instance.CreateStore(typeof(HostingModelDDS));
   }
 
   public List<Models.HostingModel>? GetAllHostingModels()
   {
     // Items are copied into admin models, then sorted by the SiteId string, so entries of one site
     // sit together.
-    var hostingModel = _dynamicTalvoriaHostStore.Items<HostingModelDDS>()?.Select(e =>
+    return _dynamicTalvoriaHostStore.Items<HostingModelDDS>()?.Select(e =>
       new Models.HostingModel
       {
         ContentContainerId = e.ContentContainerId,
@@ -47,7 +46,6 @@ public class ConfigService : IConfigService
       .ToList()
       .OrderBy(x => x.SiteId)
       .ToList();
-    return hostingModel;
   }
 
   // Save a Hosting item in DDS
@@ -127,26 +125,24 @@ public class ConfigService : IConfigService
   public HostingEntry GetHostingEntry(string hostingId)
   {
       // When several records share a hosting ID, only the first one returned by the store is used.
-      var hostingEntry = _dynamicTalvoriaHostStore.Items<HostingModelDDS>()
+      var storedHosting = _dynamicTalvoriaHostStore.Items<HostingModelDDS>()
       .FirstOrDefault(e => e.HostingId == hostingId);
 
-      if (hostingEntry == null)
+      if (storedHosting == null)
       {
         return null;
       }
 
       // The stored integer is cast back to the enum without a range check.
-      var hostingModel = new HostingEntry
+      return new HostingEntry
       {
-        Name = hostingEntry.Name,
-        ContentContainerId = hostingEntry.ContentContainerId,
-        ContentTypeId = hostingEntry.ContentTypeId,
+        Name = storedHosting.Name,
+        ContentContainerId = storedHosting.ContentContainerId,
+        ContentTypeId = storedHosting.ContentTypeId,
         HostingId = hostingId,
-        PublishingType = (PublishingType)hostingEntry.PublishingType,
-        SaveAsDraft = hostingEntry.SaveAsDraft,
-        SignatureToken = hostingEntry.SignatureToken
+        PublishingType = (PublishingType)storedHosting.PublishingType,
+        SaveAsDraft = storedHosting.SaveAsDraft,
+        SignatureToken = storedHosting.SignatureToken
       };
-
-    return hostingModel;
   }
 }
