@@ -11,21 +11,21 @@ namespace Talvoria.Optimizely.CMS
 {
     public static class WebApiConfig
     {
-        public static void Register(IEndpointRouteBuilder config)
+        public static void Register(IEndpointRouteBuilder endpoints)
         {
             // The ping route has no method constraint, so any HTTP verb on this path reaches the
             // Ping action.
-            config.MapControllerRoute("TalvoriaContentPublisherPing", "api/TalvoriaContentPublisher/ping", new { controller = "TalvoriaContentPublisher", action = "ping" });
+            endpoints.MapControllerRoute("TalvoriaContentPublisherPing", "api/TalvoriaContentPublisher/ping", new { controller = "TalvoriaContentPublisher", action = "ping" });
             
             // The GET and POST routes share one URL, and the HttpMethodConstraint picks the action
             // by verb.
-            config.MapControllerRoute("TalvoriaContentPublisherGet", "api/TalvoriaContentPublisher", new
+            endpoints.MapControllerRoute("TalvoriaContentPublisherGet", "api/TalvoriaContentPublisher", new
             {
                 controller = "TalvoriaContentPublisher",
                 action = "get"
             }, new { httpMethod = new HttpMethodRouteConstraint("GET") });
 
-            config.MapControllerRoute("TalvoriaContentPublisherPost", "api/TalvoriaContentPublisher", new
+            endpoints.MapControllerRoute("TalvoriaContentPublisherPost", "api/TalvoriaContentPublisher", new
             {
                 controller = "TalvoriaContentPublisher",
                 action = "post"

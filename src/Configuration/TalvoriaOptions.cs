@@ -38,9 +38,9 @@ public static class TalvoriaOptionsExtensions
   {
     // Hosting must not be null here; the first entry in list order whose ID matches, ignoring
     // case, is returned.
-    foreach (var i in options.Hosting)
+    foreach (var entry in options.Hosting)
     {
-      if (string.Compare(i.HostingId, hostingId, StringComparison.InvariantCultureIgnoreCase) == 0) return i;
+      if (string.Compare(entry.HostingId, hostingId, StringComparison.InvariantCultureIgnoreCase) == 0) return entry;
     }
 
     return null;

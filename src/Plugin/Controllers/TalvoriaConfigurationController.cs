@@ -48,9 +48,9 @@ public class TalvoriaConfigurationController : Controller
     {
       new() { Key = "0", Value = LocalizationService.Current.GetStringByCulture("/vevconfig/selectsite", clientCulture) }
     };
-    foreach (var siteName in _siteDefinitionRepository.List())
+    foreach (var site in _siteDefinitionRepository.List())
     {
-      siteNames.Add(new KeyValueItem { Key = siteName.Id.ToString(), Value = siteName.Name });
+      siteNames.Add(new KeyValueItem { Key = site.Id.ToString(), Value = site.Name });
     }
 
     var viewModel = new AdminViewModel
